@@ -8,7 +8,7 @@ namespace Pelvodor.DataAccess
         /// All endpoint paths below are relative to this base address, which is set on the
         /// HttpClient.
         /// </summary>
-        public static string BaseURI => "https://classifier-api.example";
+        public static string BaseURI => System.Environment.GetEnvironmentVariable("PELVODOR_BASE_URI") ?? "https://classifier-api.example";
         public static string Authentication => "/api/authenticate";
         public static string Segments => "/api/segments";
         public static string Classifiers => "/api/classifiers";

@@ -3,7 +3,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.Aec.PropertyData.DatabaseServices;
-using Autodesk.Aec.DatabaseServices;
 using System.Collections.Specialized;
 
 namespace Pelvodor.Application.Commands

@@ -1,4 +1,3 @@
-using Autodesk.Aec.DatabaseServices;
 using Autodesk.Aec.PropertyData;
 using Autodesk.Aec.PropertyData.DatabaseServices;
 using Autodesk.AutoCAD.DatabaseServices;

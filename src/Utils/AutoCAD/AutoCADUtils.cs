@@ -1,17 +1,13 @@
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
-using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.Aec.PropertyData;
 using Autodesk.Aec.PropertyData.DatabaseServices;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Autodesk.AutoCAD.Colors;
-using Autodesk.AutoCAD.PlottingServices;
 using System.Security.Cryptography;
-using Autodesk.Aec.Geometry;
 using Autodesk.Windows;
 namespace Pelvodor.Utils.AutoCAD
 {

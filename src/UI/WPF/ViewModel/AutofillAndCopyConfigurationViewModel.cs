@@ -9,7 +9,6 @@ using Pelvodor.Localization;
 using Pelvodor.UI.WPF.Model;
 using Pelvodor.UI.WPF.Model.Interfaces;
 using Pelvodor.UI.WPF.View;
-using Pelvodor.UI.WPF.ViewModel.Command;
 using Pelvodor.Utils.Civil3D;
 
 using System;

@@ -2,10 +2,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Pelvodor.DataAccess;
 using Pelvodor.DataModels.Pelvodor;
 using Pelvodor.DataModels.PelvodorAPI;
-using Pelvodor.DataModels.Common;
-using Pelvodor.DataModels.Contracts;
 using Pelvodor.DataModels.Enums;
-using Pelvodor.Extensions;
 using Pelvodor.UI.WPF.Model;
 using Pelvodor.UI.WPF.Model.Interfaces;
 using Pelvodor.UI.WPF.View;
@@ -906,11 +903,11 @@ namespace Pelvodor.UI.WPF.ViewModel
                     }
                     else if (entry.SourcePropertyName == "Classification Table ID")
                     {
-                        propertyValues.Add(entry.TargetPropertyName, SelectedClass.Id.ToString());
+                        propertyValues.Add(entry.TargetPropertyName, SelectedTable.Id.ToString());
                     }
                     else if (entry.SourcePropertyName == "Classification Table Title")
                     {
-                        propertyValues.Add(entry.TargetPropertyName, SelectedClass.Title);
+                        propertyValues.Add(entry.TargetPropertyName, SelectedTable.Title);
                     }
                 }
             }
