@@ -54,7 +54,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal ObjectId Add(DBObject obj)
         {
-            if (obj == null) throw new ArgumentNullException(nameof(obj));
             if (obj.Database != null) throw new InvalidOperationException("The object is already in a database.");
             obj.ObjectId = ObjectId.New();
             obj.Database = this;
@@ -127,7 +126,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         // Host: a straight polyline of the given length.
         public Polyline(double length)
         {
-            if (length < 0 || double.IsNaN(length) || double.IsInfinity(length)) throw new ArgumentOutOfRangeException(nameof(length));
             Length = length;
         }
 

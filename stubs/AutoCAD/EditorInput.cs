@@ -18,7 +18,6 @@ namespace Autodesk.AutoCAD.EditorInput
         // Like AutoCAD, changing the selection raises the document's ImpliedSelectionChanged.
         public void SetImpliedSelection(ObjectId[] selectedObjects)
         {
-            if (selectedObjects == null) throw new ArgumentNullException(nameof(selectedObjects));
             using (var tr = document.Database.TransactionManager.StartTransaction())
                 foreach (var id in selectedObjects) tr.GetObject(id, OpenMode.ForRead); // throws for ids not in the drawing
             selection = (ObjectId[])selectedObjects.Clone();

@@ -25,7 +25,7 @@ namespace Autodesk.Aec.PropertyData.DatabaseServices
     public class DictionaryPropertyDataFormat
     {
         readonly Database database;
-        public DictionaryPropertyDataFormat(Database database) { this.database = database ?? throw new ArgumentNullException(nameof(database)); }
+        public DictionaryPropertyDataFormat(Database database) { this.database = database; }
 
         public ObjectId GetAt(string name)
         {
@@ -38,7 +38,7 @@ namespace Autodesk.Aec.PropertyData.DatabaseServices
     public class DictionaryPropertySetDefinitions
     {
         readonly Database database;
-        public DictionaryPropertySetDefinitions(Database database) { this.database = database ?? throw new ArgumentNullException(nameof(database)); }
+        public DictionaryPropertySetDefinitions(Database database) { this.database = database; }
 
         public bool Has(string name, Transaction tr) => name != null && database.PropertySetDefinitions.ContainsKey(name);
 
@@ -107,7 +107,6 @@ namespace Autodesk.Aec.PropertyData.DatabaseServices
         // Adding gives the property its id within the set.
         public void Add(PropertyDefinition definition)
         {
-            if (definition == null) throw new ArgumentNullException(nameof(definition));
             if (string.IsNullOrEmpty(definition.Name)) throw new ArgumentException("A property needs a name.");
             if (items.Any(d => d.Name == definition.Name)) throw new ArgumentException("A property named \"" + definition.Name + "\" exists already.");
             definition.Id = items.Count == 0 ? 1 : items.Max(d => d.Id) + 1;
@@ -164,7 +163,7 @@ namespace Autodesk.Aec.PropertyData.DatabaseServices
 
         public ReadOnlyCollection<FormulaDataItem> DataItems { get; } = new ReadOnlyCollection<FormulaDataItem>(new[] { new FormulaDataItem() });
 
-        public void SetFormulaString(string formula) { this.formula = formula ?? throw new ArgumentNullException(nameof(formula)); }
+        public void SetFormulaString(string formula) { this.formula = formula; }
 
         public string GetFormulaString() => formula; // host
     }

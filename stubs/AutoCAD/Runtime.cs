@@ -41,7 +41,6 @@ namespace Autodesk.AutoCAD.Runtime
 
         public static RXClass GetClass(Type type)
         {
-            if (type == null) throw new ArgumentNullException(nameof(type));
             RXClass rxClass;
             if (!classes.TryGetValue(type, out rxClass)) classes.Add(type, rxClass = new RXClass(type));
             return rxClass;
