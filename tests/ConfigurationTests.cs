@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Pelvodor.Tests
 {
-    [Collection("Drawing")]
+    [Collection("Plug-in state")]
     public class ConfigurationTests
     {
         public ConfigurationTests()

@@ -19,7 +19,7 @@ using AcadApplication = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace Pelvodor.Tests
 {
-    [Collection("Drawing")]
+    [Collection("Plug-in state")]
     public class DrawingTests : IDisposable
     {
         private readonly Document _document = AcadApplication.DocumentManager.Add("Test.dwg");
