@@ -7,7 +7,7 @@ using Autodesk.Aec.PropertyData.DatabaseServices;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public enum OpenMode { ForRead, ForWrite, ForNotify }
+    public enum OpenMode { ForRead, ForWrite }
 
     public struct ObjectId : IEquatable<ObjectId>
     {
@@ -81,27 +81,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Transaction : IDisposable
     {
         readonly Database database;
-        bool disposed;
 
         internal Transaction(Database database) { this.database = database; }
 
-        public DBObject GetObject(ObjectId id, OpenMode mode)
-        {
-            if (disposed) throw new ObjectDisposedException(nameof(Transaction));
-            return database.GetObject(id);
-        }
+        public DBObject GetObject(ObjectId id, OpenMode mode) => database.GetObject(id);
 
         public void AddNewlyCreatedDBObject(DBObject obj, bool add)
         {
             if (add && obj.Database != database) throw new InvalidOperationException("The object must be added to this drawing first.");
         }
 
-        public void Commit()
-        {
-            if (disposed) throw new ObjectDisposedException(nameof(Transaction));
-        }
+        public void Commit() { }
 
-        public void Dispose() { disposed = true; }
+        public void Dispose() { }
     }
 
     public abstract class DBObject

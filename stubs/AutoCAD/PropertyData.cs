@@ -12,7 +12,7 @@ using Autodesk.AutoCAD.Runtime;
 
 namespace Autodesk.Aec.PropertyData
 {
-    public enum DataType { Integer, Real, Text, TrueFalse }
+    public enum DataType { Text }
 }
 
 namespace Autodesk.Aec.PropertyData.DatabaseServices

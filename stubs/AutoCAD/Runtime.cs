@@ -24,19 +24,6 @@ namespace Autodesk.AutoCAD.Runtime
     {
         static readonly Dictionary<Type, RXClass> classes = new Dictionary<Type, RXClass>();
 
-        static RXClass()
-        {
-            Type[] types;
-            try { types = typeof(DBObject).Assembly.GetTypes(); }
-            catch (System.Reflection.ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); } // Mono lacks WPF
-            foreach (var type in types)
-            {
-                try { if (typeof(DBObject).IsAssignableFrom(type)) GetClass(type); }
-                catch (TypeLoadException) { } // Mono lacks WPF
-                catch (System.IO.FileNotFoundException) { }
-            }
-        }
-
         RXClass(Type type) { Type = type; Name = "AcDb" + type.Name; }
 
         public static RXClass GetClass(Type type)
@@ -49,7 +36,7 @@ namespace Autodesk.AutoCAD.Runtime
         public string Name { get; }
         internal Type Type { get; }
 
-        // The class of that name among the stand-in's object types and the types asked for so far; null if none.
+        // The class of that name among the types asked for so far; null if none.
         internal static RXClass Find(string name) => classes.Values.FirstOrDefault(c => c.Name == name);
     }
 }

@@ -1,7 +1,6 @@
-// Stand-in for AutoCAD's palette sets and its ribbon. The host has no windows: a palette set only keeps
-// its palettes, and there is no ribbon.
+// Stand-in for AutoCAD's palette sets and its ribbon. The host has no windows: a palette set shows
+// nothing, and there is no ribbon.
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 
@@ -16,8 +15,6 @@ namespace Autodesk.AutoCAD.Windows
 
     public class PaletteSet
     {
-        readonly List<KeyValuePair<string, System.Windows.Forms.Control>> palettes = new List<KeyValuePair<string, System.Windows.Forms.Control>>();
-
         // The name and id only matter to AutoCAD's window layout.
         public PaletteSet(string name, Guid toolId) { }
 
@@ -28,8 +25,8 @@ namespace Autodesk.AutoCAD.Windows
         // There is no window to make transparent.
         public void EnableTransparency(bool value) { }
 
-        public void Add(string name, System.Windows.Forms.Control control) =>
-            palettes.Add(new KeyValuePair<string, System.Windows.Forms.Control>(name, control));
+        // The host has no window to show the palette in.
+        public void Add(string name, System.Windows.Forms.Control control) { }
 
 #pragma warning disable CS0067 // raised by AutoCAD's window layout, which the host lacks
         public event PalettePersistEventHandler Load;
@@ -96,7 +93,7 @@ namespace Autodesk.Windows
         public Collection<RibbonItem> Items { get; } = new Collection<RibbonItem>();
     }
 
-    public enum RibbonItemSize { Standard, Large }
+    public enum RibbonItemSize { Large }
 
     public class RibbonItem
     {
