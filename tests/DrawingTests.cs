@@ -96,7 +96,7 @@ namespace Pelvodor.Tests
                 AutoCADUtils.AttachPropertySet(ids, name);
             }
             // Regular properties: the pattern property numbered per object from its autonumber.
-            foreach (var propertyName in new[] { "Code", "Code" })
+            foreach (var propertyName in new[] { "Code", "Title", "Code" })
             {
                 if (!AutoCADUtils.PropertyDefExists(propertyName, name))
                 {
@@ -104,7 +104,7 @@ namespace Pelvodor.Tests
                 }
             }
             var property = new PelvodorProperty { ValuePattern = "{0} {1}/{2}", Autonumber = 7, Class = new Class { FullCode = "A.1", Title = "Wall" } };
-            AutoCADUtils.SetPropertyDefValue(ids, new Dictionary<string, string> { ["Unknown"] = "x", ["Code"] = property.Value }, name, property.Autonumber);
+            AutoCADUtils.SetPropertyDefValue(ids, new Dictionary<string, string> { ["Unknown"] = "x", ["Code"] = property.Value, ["Title"] = "{0}" }, name, property.Autonumber);
             // Autofill and copy: a provider value, and a copy of the objects' own length.
             AutoCADUtils.AddPropertyDefToPropertySetDef(DataModel.CreatePropertyDefinition("System"), name);
             AutoCADUtils.AddPropertyDefToPropertySetDef(DataModel.CreatePlainPropertyDefinition("Length"), name);
@@ -114,11 +114,12 @@ namespace Pelvodor.Tests
             AutoCADUtils.SetPropertyDefValue(ids, new Dictionary<string, object> { ["System"] = "5", ["Unknown"] = 1 }, name);
             AutoCADUtils.RefreshSelectionSet();
 
-            Assert.Equal(new[] { "Code", "System", "Length" }, AutoCADUtils.GetAvailablePropertyDefNames(name));
+            var names = new[] { "Code", "Title", "System", "Length" };
+            Assert.Equal(names, AutoCADUtils.GetAvailablePropertyDefNames(name));
             var first = SetOf(_document.Database, ids[0]);
             var second = SetOf(_document.Database, ids[1]);
-            Assert.Equal(new object[] { "A.1 Wall/7", "5", 4500.0 }, new[] { "Code", "System", "Length" }.Select(n => ValueOf(first, n)));
-            Assert.Equal(new object[] { "A.1 Wall/8", "5", 1200.0 }, new[] { "Code", "System", "Length" }.Select(n => ValueOf(second, n)));
+            Assert.Equal(new object[] { "A.1 Wall/7", "7", "5", 4500.0 }, names.Select(n => ValueOf(first, n)));
+            Assert.Equal(new object[] { "A.1 Wall/8", "8", "5", 1200.0 }, names.Select(n => ValueOf(second, n)));
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using Pelvodor.DataAccess;
 using Pelvodor.DataModels.PelvodorAPI;
 using Pelvodor.UI.WPF.ViewModel;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace Pelvodor.Tests;
@@ -124,6 +125,9 @@ public class ServiceTests : IClassFixture<ServiceFixture>
             var tree = client.GetClasses(5, 44).Select(c => new LevelClass(c)).ToList();
             Assert.Equal(new[] { "Identification", "Physical" }, tree.Select(c => c.Title));
             Assert.Equal("FireRating", tree[1].Children.Single().Children.Single().Title);
+            // Leaves that come without a children array, or with null.
+            var leaves = JsonConvert.DeserializeObject<Class[]>("[{\"id\":1},{\"id\":2,\"children\":null}]");
+            Assert.All(leaves, leaf => Assert.Empty(new LevelClass(leaf).Children));
         }
     }
 

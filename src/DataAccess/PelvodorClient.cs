@@ -76,7 +76,7 @@ namespace Pelvodor.DataAccess
 
                     // Only 200 counts as a successful sign-in here; other 2xx codes fall through
                     // to the else branch and leave the client disconnected.
-                    HttpResponseMessage response = _client.PostAsync(PelvodorEndpoints.Authentication, content).Result;
+                    HttpResponseMessage response = await _client.PostAsync(PelvodorEndpoints.Authentication, content);
                     if (response.StatusCode == HttpStatusCode.OK)
                     {
                         // Parse response as json

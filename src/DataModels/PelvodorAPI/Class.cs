@@ -40,8 +40,8 @@ namespace Pelvodor.DataModels.PelvodorAPI
         [JsonProperty("locale")]
         public string Locale { get; set; }
 
-        [JsonProperty("children")]
-        public Class[] Children { get; set; }
+        [JsonProperty("children", NullValueHandling = NullValueHandling.Ignore)]
+        public Class[] Children { get; set; } = new Class[0];
 
         [JsonProperty("metafields")]
         public Metafield[] Metafields { get; set; }
@@ -66,15 +66,14 @@ namespace Pelvodor.DataModels.PelvodorAPI
         {    
             // Создание дочерних элементов
             var ch = new System.Collections.Generic.List<LevelClass>();
-            // Copies the subtree recursively. Children must be non-null at every node, so a leaf
-            // needs an empty array.
+            // Copies the subtree recursively. A leaf sent without children keeps an empty array.
             foreach (Class cl in @class.Children)
             {
                 var lc = new LevelClass(cl);
                 ch.Add(lc);
             }
 
-            // This sets the hiding LevelClass[] Children. The inherited Class.Children stays null,
+            // This sets the hiding LevelClass[] Children. The inherited Class.Children stays empty,
             // so code holding the object as Class sees no children.
             Children = ch.ToArray();
             ClassifierId = @class.ClassifierId;

@@ -180,7 +180,6 @@ namespace Pelvodor.Utils.AutoCAD
                             {
                                 int propId = ps.PropertyNameToId(pair.Key);
                                 string valString = string.Format(pair.Value, autoNumberStart);
-                                autoNumberStart++;
                                 ps.SetAt(propId, valString);
                             }
                             catch
@@ -189,6 +188,7 @@ namespace Pelvodor.Utils.AutoCAD
                             }
 
                         }
+                        autoNumberStart++;
                     }
                     tr.Commit();
                 }

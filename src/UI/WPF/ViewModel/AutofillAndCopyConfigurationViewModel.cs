@@ -534,9 +534,9 @@ namespace Pelvodor.UI.WPF.ViewModel
         {
             var enterFileNameVM = parameter as EnterFileNameViewModel;
 
-            // A name that is already used is rejected with an alert. The dialog stays open until a
-            // new name is entered.
-            if (Configurations.Any(c => c.ConfigurationName == enterFileNameVM.Name))
+            // A name that is already used, in any letter case, is rejected with an alert. The dialog
+            // stays open until a new name is entered.
+            if (Configurations.Any(c => string.Equals(c.ConfigurationName, enterFileNameVM.Name, StringComparison.OrdinalIgnoreCase)))
                 Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowAlertDialog(Resources.MessageConfigurationExists);
             else
                 enterFileNameVM.DialogResult = true;
@@ -548,9 +548,9 @@ namespace Pelvodor.UI.WPF.ViewModel
             if (string.IsNullOrEmpty(name) || string.IsNullOrWhiteSpace(name))
                 return false;
 
-            // Names matching the settings file or the default autofill file are refused, so Save
-            // As cannot overwrite them.
-            if (name == Path.GetFileNameWithoutExtension(Paths.ConfigurationSettingsFile) || name == Path.GetFileNameWithoutExtension(Paths.DefaultAutofillConfigurationFile))
+            // Names matching the settings file or the default autofill file, in any letter case, are
+            // refused, so Save As cannot overwrite them.
+            if (string.Equals(name, Path.GetFileNameWithoutExtension(Paths.ConfigurationSettingsFile), StringComparison.OrdinalIgnoreCase) || string.Equals(name, Path.GetFileNameWithoutExtension(Paths.DefaultAutofillConfigurationFile), StringComparison.OrdinalIgnoreCase))
                 return false;
 
             return true;

@@ -266,6 +266,7 @@ namespace Pelvodor.UI.WPF.ViewModel
                     PelvodorClient.Dispose();
                     PelvodorClient = null;
                     LoginButtonText = Localization.Resources.Login;
+                    ShowICSPropertiesCommand.RaiseCanExecuteChanged();
                 }
             }
             else

@@ -92,8 +92,7 @@ namespace Pelvodor.UI.WPF.ViewModel
             set
             {
                 _pelvodorProperty.Class = value;
-                // Only PreviewText is raised here, so a binding to Class itself is not told of the
-                // change.
+                OnPropertyChanged("Class");
                 OnPropertyChanged("PreviewText");
             }
         }
