@@ -2,10 +2,10 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using Newtonsoft.Json;
 using Pelvodor.DataAccess;
 using Pelvodor.DataModels.PelvodorAPI;
 using Pelvodor.UI.WPF.ViewModel;
-using Newtonsoft.Json;
 using Xunit;
 
 namespace Pelvodor.Tests;
