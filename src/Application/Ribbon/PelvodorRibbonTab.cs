@@ -39,11 +39,11 @@ namespace Pelvodor.Application.Ribbon
                 RibbonControl acRibbon = ComponentManager.Ribbon;
                 // Initialize is called from several ribbon events; the fixed tab id makes repeated
                 // calls add the tab only once.
-                RibbonTab bmTab = acRibbon.FindTab("PELVODOR_TAB");
-                if (bmTab != null) { return; }
+                RibbonTab pelvodorTab = acRibbon.FindTab("PELVODOR_TAB");
+                if (pelvodorTab != null) { return; }
 
                 // Create new tab
-                bmTab = new RibbonTab
+                pelvodorTab = new RibbonTab
                 {
                     Id = "PELVODOR_TAB",
                     Name = "PELVODOR",
@@ -57,7 +57,7 @@ namespace Pelvodor.Application.Ribbon
                 bool themeDark = (short)Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("COLORTHEME") == 1;
 
                 // Create Place Components Groupbox
-                RibbonPanelSource rpsComponents = AutoCADUtils.CreateNewRibbonPanelAndPanelSource(bmTab, "PELVODOR", "Pelvodor_Tools");
+                RibbonPanelSource rpsComponents = AutoCADUtils.CreateNewRibbonPanelAndPanelSource(pelvodorTab, "PELVODOR", "Pelvodor_Tools");
 
                 // Add components
                 RibbonButton rbIcs = new RibbonButton()
@@ -82,7 +82,7 @@ namespace Pelvodor.Application.Ribbon
                 rpsComponents.Items.Add(rbIcs);
 
                 // Add Tab to ribbon tab collection
-                acRibbon.Tabs.Add(bmTab);
+                acRibbon.Tabs.Add(pelvodorTab);
             }
             catch (System.Exception e)
             {
@@ -99,11 +99,11 @@ namespace Pelvodor.Application.Ribbon
             // Get acad ribbon and check if tab already exists
             var acRibbon = ComponentManager.Ribbon;
             // Only rebuilds a tab that exists; if the tab is absent, Reload does nothing.
-            RibbonTab bmTab = acRibbon.FindTab("PELVODOR_TAB");
-            if (bmTab != null)
+            RibbonTab pelvodorTab = acRibbon.FindTab("PELVODOR_TAB");
+            if (pelvodorTab != null)
             {
                 // Remove tab from ribbon tab collection
-                acRibbon.Tabs.Remove(bmTab);
+                acRibbon.Tabs.Remove(pelvodorTab);
 
                 // Removing first is required because Initialize returns early while the tab is
                 // still found.

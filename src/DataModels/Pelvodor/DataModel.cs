@@ -34,14 +34,14 @@ namespace Pelvodor.DataModels.Pelvodor
             // Only the set-level flags are filled in here. The returned definition has no
             // properties and is not yet in any database. It is unlocked and writable so the codes
             // can be edited on objects.
-            PropertySetDefinition apstyle = new PropertySetDefinition();
-            apstyle.Description = "WELVAZA Data";
-            apstyle.AlternateName = PropertySetDefinitionName;
-            apstyle.IsLocked = false;
-            apstyle.IsVisible = true;
-            apstyle.IsWriteable = true;
+            PropertySetDefinition propertySetDefinition = new PropertySetDefinition();
+            propertySetDefinition.Description = "WELVAZA Data";
+            propertySetDefinition.AlternateName = PropertySetDefinitionName;
+            propertySetDefinition.IsLocked = false;
+            propertySetDefinition.IsVisible = true;
+            propertySetDefinition.IsWriteable = true;
 
-            return apstyle;
+            return propertySetDefinition;
         }
 
         /// <summary>

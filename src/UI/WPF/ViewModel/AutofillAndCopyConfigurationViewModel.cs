@@ -24,7 +24,7 @@ namespace Pelvodor.UI.WPF.ViewModel
     {
         private LevelClass _selectedClass;
         private string _selectedPropertySourceCustomString;
-        public IPropertySourceItem _selectedPropertyValueCustom;
+        private IPropertySourceItem _selectedPropertySourceCustom;
 
         private ObservableCollection<IPropertySourceItem> _propertySourceCAD;
         private IPropertySourceItem _selectedPropertySourceCAD;
@@ -167,10 +167,10 @@ namespace Pelvodor.UI.WPF.ViewModel
 
         private IPropertySourceItem SelectedPropertySourceCustom
         {
-            get => _selectedPropertyValueCustom;
+            get => _selectedPropertySourceCustom;
             set
             {
-                _selectedPropertyValueCustom = value;
+                _selectedPropertySourceCustom = value;
                 OnSelectedPropertySourceCustomChanged();
             }
         }
@@ -449,9 +449,9 @@ namespace Pelvodor.UI.WPF.ViewModel
 
             // Each new entry gets its own custom-source list for the same reason as when loading a
             // configuration: the "Enter Value" item is edited in place per entry.
-            var _propertySourceCustomList = new ObservableCollection<IPropertySourceItem>(CustomProviderProperties.Create());
+            var propertySourceCustomList = new ObservableCollection<IPropertySourceItem>(CustomProviderProperties.Create());
 
-            var entryViewModel = new AutofillAndCopyEntryViewModel(entry, this.PropertyNames, _propertySourceCustomList, this.PropertyValuesCAD);
+            var entryViewModel = new AutofillAndCopyEntryViewModel(entry, this.PropertyNames, propertySourceCustomList, this.PropertyValuesCAD);
             this.EntryViewModels.Add(entryViewModel);
         }
 
@@ -567,8 +567,8 @@ namespace Pelvodor.UI.WPF.ViewModel
                     // A fresh custom-source list is built per entry because the "Enter Value"
                     // item's DisplayName is mutated with that entry's typed text. A shared list
                     // would leak one entry's free text into every other entry.
-                    var _propertySourceCustomList = new ObservableCollection<IPropertySourceItem>(CustomProviderProperties.Create());
-                    var entryViewModel = new AutofillAndCopyEntryViewModel(entry, this.PropertyNames, _propertySourceCustomList, this.PropertyValuesCAD);
+                    var propertySourceCustomList = new ObservableCollection<IPropertySourceItem>(CustomProviderProperties.Create());
+                    var entryViewModel = new AutofillAndCopyEntryViewModel(entry, this.PropertyNames, propertySourceCustomList, this.PropertyValuesCAD);
                     this.EntryViewModels.Add(entryViewModel);
                 }
             }

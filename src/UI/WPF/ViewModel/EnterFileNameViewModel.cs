@@ -10,9 +10,9 @@ namespace Pelvodor.UI.WPF.ViewModel
     public class EnterFileNameViewModel : ViewModelBase
     {
 
-        public EnterFileNameViewModel(ICommand OKcommand)
+        public EnterFileNameViewModel(ICommand okCommand)
         {
-            OKCommand = OKcommand;
+            OKCommand = okCommand;
             // Cancel can always run and only sets DialogResult to false, leaving the name as it
             // is.
             CancelCommand = new CommandBase(param => ExecuteCancelCommand(),param => CanExecuteCancelCommand());

@@ -681,8 +681,8 @@ namespace Pelvodor.UI.WPF.ViewModel
         private void SetRegularProperties()
         {
             CreateRegularPropertyDefinitions();
-            var propertyVal1 = GetRegularPropertyValueBPVM1();
-            var propertyVal2 = GetRegularPropertyValueBPVM2();
+            var propertyVal1 = GetRegularPropertyValueVM1();
+            var propertyVal2 = GetRegularPropertyValueVM2();
             // A view model whose trimmed name is empty produces an empty dictionary and is
             // skipped. Each write passes its own Autonumber setting.
             if (propertyVal1.Count > 0)
@@ -812,13 +812,13 @@ namespace Pelvodor.UI.WPF.ViewModel
             }
             if (!string.IsNullOrEmpty(propertyName2) && !AutoCADUtils.PropertyDefExists(propertyName2, DataModel.PropertySetDefinitionName))
             {
-                var propertyDef1 = DataModel.CreatePropertyDefinition(propertyName2);
-                AutoCADUtils.AddPropertyDefToPropertySetDef(propertyDef1, DataModel.PropertySetDefinitionName);
+                var propertyDef2 = DataModel.CreatePropertyDefinition(propertyName2);
+                AutoCADUtils.AddPropertyDefToPropertySetDef(propertyDef2, DataModel.PropertySetDefinitionName);
                 PelvodorPropertyVM1.AvailablePropertyNames.Add(propertyName2);
                 PelvodorPropertyVM2.AvailablePropertyNames.Add(propertyName2);
             }
         }
-        Dictionary<string, string> GetRegularPropertyValueBPVM1()
+        Dictionary<string, string> GetRegularPropertyValueVM1()
         {
             var propertyValues = new Dictionary<string, string>();
             string propertyName = PelvodorPropertyVM1.SelectedPropertyName?.Trim();
@@ -829,7 +829,7 @@ namespace Pelvodor.UI.WPF.ViewModel
             }
             return propertyValues;
         }
-        Dictionary<string, string> GetRegularPropertyValueBPVM2()
+        Dictionary<string, string> GetRegularPropertyValueVM2()
         {
             var propertyValues = new Dictionary<string, string>();
             string propertyName = PelvodorPropertyVM2.SelectedPropertyName?.Trim();
@@ -924,8 +924,8 @@ namespace Pelvodor.UI.WPF.ViewModel
                 {
                         if (!AutoCADUtils.PropertyDefExists(entry.PropertyName, DataModel.PropertySetDefinitionName))
                         {
-                            var defName = DataModel.CreatePropertyDefinition(entry.PropertyName);
-                            AutoCADUtils.AddPropertyDefToPropertySetDef(defName, DataModel.PropertySetDefinitionName);
+                            var propertyDef = DataModel.CreatePropertyDefinition(entry.PropertyName);
+                            AutoCADUtils.AddPropertyDefToPropertySetDef(propertyDef, DataModel.PropertySetDefinitionName);
                         }
                     // Map-type metafields also need a second definition for their additional name.
                     // It holds the title written in GetMetadataPropertyValues.
@@ -933,8 +933,8 @@ namespace Pelvodor.UI.WPF.ViewModel
                     {
                         if (!AutoCADUtils.PropertyDefExists(entry.PropertyAdditionalName, DataModel.PropertySetDefinitionName))
                         {
-                            var defNameAdd = DataModel.CreatePropertyDefinition(entry.PropertyAdditionalName);
-                            AutoCADUtils.AddPropertyDefToPropertySetDef(defNameAdd, DataModel.PropertySetDefinitionName);
+                            var additionalPropertyDef = DataModel.CreatePropertyDefinition(entry.PropertyAdditionalName);
+                            AutoCADUtils.AddPropertyDefToPropertySetDef(additionalPropertyDef, DataModel.PropertySetDefinitionName);
                         }
                     }
                 }
