@@ -69,9 +69,9 @@ namespace Pelvodor.DataAccess
 
                     HttpContent content = new FormUrlEncodedContent(new[]
                     {
-                        new KeyValuePair<string, string>($"pelvodor_auth_token", "YOUR_AUTH_TOKEN"),
+                        new KeyValuePair<string, string>("pelvodor_auth_token", "YOUR_AUTH_TOKEN"),
                         new KeyValuePair<string, string>("email", Username),
-                        new KeyValuePair<string, string>("password",Password.ToString()),
+                        new KeyValuePair<string, string>("password",Password),
                     });
 
                     // Only 200 counts as a successful sign-in here; other 2xx codes fall through

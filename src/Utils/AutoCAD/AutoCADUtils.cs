@@ -224,7 +224,6 @@ namespace Pelvodor.Utils.AutoCAD
         }
         public static void RefreshSelectionSet()
         {
-            var db = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database;
             var doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             var editor = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
             using (doc.LockDocument())

@@ -61,7 +61,6 @@ namespace Pelvodor.Utils.Civil3D
                         if (types.Contains(type) == false)
                         {
                             types.Add(type);
-                            var props = type.GetProperties();
 
                             // AUTOMATIC PROPERTIES
                             var automaticPropertyNames =  Autodesk.Aec.PropertyData.DatabaseServices.PropertyDataServices.FindAutomaticSourceNames(obj.GetRXClass().Name, db);
